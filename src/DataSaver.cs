@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using DG.Tweening.Core.Easing;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

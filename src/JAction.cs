@@ -6,6 +6,10 @@ public class JAction {
 	public ActionType AType;
 	
 	//IsNeg
+	/// <summary>
+	/// Meaning depends on AType: add or remove for GIVE and WND, enable or disable for OPTN, GRUP,
+	/// ULOK and CSR, and the stored value for MEM.
+	/// </summary>
 	public bool isIt;
 	
 	// Quantity

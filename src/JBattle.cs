@@ -2,6 +2,13 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
+
+/// <summary>
+/// A fighter's guard or strike. FoeMachine reads (int)G-1 as the move code, so RAISE, MID, LOW and
+/// SPLL are the codes 0 to 3.
+/// </summary>
+public enum GUARD { NONE, RAISE, MID, LOW, SPLL, RET };
+
 public class JBattle : MonoBehaviour {
 
 	public Text Msg; 

@@ -9,13 +9,12 @@ using System;
 public enum CaseType { NONE,QST,QST_OK,QST_NOK,CHECK,BPRM,LOK,MEM};     //quest stattus,check incentory
 public enum CaseSub { AND,OR,NOTAND,NOTOR};
 public enum ActionType { NONE,ATTK, END, OPTN, GIVE, ULOK,SHP, QST, WND, GRUP,ANM,MEM,CSR,GOTO,MAP};
+public enum EmoType { NORMAL };
 
-[Serializable]
-public class JDialog
+public partial class JDialog
 {
     public string IDspeaker;
     public string IDlistener;
-    public string desc;
     public string r;
     public string g;
     public string b;
@@ -37,23 +36,9 @@ public class JDialog
             return new Color(rf, gf, bf);
         }
     }
-    
-
-    public JOption Intro;
-    public List<JOption> Options;
 }
 
 
-
-[Serializable]
-public class JSubCase
-{
-    public CaseType CType;
-    public CaseSub SubCaseOperand;
-    public string IDrecipient;
-    public string IDcase;
-    public int Qnty;
-}
 
 [Serializable]
 public class JCase : JSubCase
@@ -65,40 +50,7 @@ public class JCase : JSubCase
     public List<JSubCase> Subcases;
 }
 
-[Serializable]
-public class JOption
+public partial class JPhrase
 {
     public int ID;
-    public int GroupID;
-    public bool isEnabled;
-    public bool isCaseOverEnabled;
-    
-    public List<JAction> Actions;
-    public string selectionText;
-    public List<JPhrase> Phrases;
-        
-    public JCase Case;
-}
-[Serializable]
-public class JAction
-{
-    public ActionType AType;
-    public string IDrecipient;
-    public string IDdonor;
-    public int Qnty;
-    /// <summary>
-    /// Meaning depends on AType: add or remove for GIVE and WND, enable or disable for OPTN, GRUP,
-    /// ULOK and CSR, and the stored value for MEM.
-    /// </summary>
-    public bool isIt;
-
-}
-[Serializable]
-public class JPhrase
-{
-    public int ID;
-    public string Text;
-    public string IDteller;
-    public EmoType ET;
-    
 }

@@ -2,13 +2,11 @@ using System.Collections.Generic;
 using UnityEngine;
 
 [System.Serializable]
-public class JDialog {
+public partial class JDialog {
 	
 	public int ID;
 	public string name;
 	public string desc;
-	
-	public Color MyColor;
 	
 	public JOption Intro;
 	public List <JOption> Options;

@@ -3,7 +3,7 @@ using UnityEngine;
 
 
 [System.Serializable]
-public class JPhrase {
+public partial class JPhrase {
 	public EmoType ET;
 	public string Text;
 	public string IDteller;
