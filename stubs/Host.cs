@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using DG.Tweening;
+using UnityEngine.UI;
 
 namespace UnityEngine
 {
@@ -52,10 +53,17 @@ namespace UnityEngine
 
         public static void Press(KeyCode key) => Input.Pressed.Add(key);
 
-        /// <summary>A mouse click on the object: OnMouseDown of its scripts.</summary>
-        public static void MouseDown(GameObject g)
+        /// <summary>A click on the object: its Button's onClick, else OnMouseDown of its scripts.</summary>
+        public static void Click(GameObject g)
         {
-            foreach (MonoBehaviour m in g.components.OfType<MonoBehaviour>().ToList()) Call(m, "OnMouseDown");
+            Button b = g.GetComponent<Button>();
+            if (b == null)
+            {
+                foreach (MonoBehaviour m in g.components.OfType<MonoBehaviour>().ToList()) Call(m, "OnMouseDown");
+                return;
+            }
+            try { b.onClick.Invoke(); }
+            catch (Exception e) { Fail(e); }
         }
 
         /// <summary>One frame: Start where due, Update, coroutines, tweens, then a requested scene load.</summary>

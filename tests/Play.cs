@@ -1,18 +1,23 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test plays in its own temporary folder: a copy of the game's data as the working folder,
-/// and persistentDataPath inside it. Nothing tracked is written.
+/// Each test plays the host's scenes in its own temporary folder: a copy of the game's data as the
+/// working folder, and persistentDataPath inside it. Nothing tracked is written.
 /// </summary>
 public abstract class Play : IDisposable
 {
     readonly string home = Directory.GetCurrentDirectory();
     protected readonly string Dir = Directory.CreateTempSubdirectory("game").FullName;
+    protected readonly Shell Sh = new Shell();
+
+    static Play() => Scenes.Register();
 
     protected Play()
     {
@@ -23,7 +28,20 @@ public abstract class Play : IDisposable
         Directory.SetCurrentDirectory(Dir);
         Application.persistentDataPath = Path.Combine(Dir, "data");
         Host.Reset();
+        UnityEngine.Random.InitState(42);
     }
+
+    /// <summary>Runs the host's commands and returns what they printed.</summary>
+    protected string Do(params string[] commands) => string.Concat(commands.Select(Sh.Run));
+
+    protected string NewGame()
+    {
+        Sh.Start();
+        return Do("click New Game");
+    }
+
+    protected static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
+    protected static Unit U(string name) => UnitManager.UMRef.GetUnitByName(name);
 
     public void Dispose()
     {
