@@ -204,8 +204,9 @@ public class JDialogManager
                             {
                                 Debug.Log("Traveling to " + ja.IDrecipient);
                                 // Only the first location with a matching name is travelled to.
-                                // Travelling ends the dialogue.
-                                MCcontrol.GoToInstant(L, true);
+                                // Travelling ends the dialogue; the traveler walks there once the
+                                // map shows again, and the location's dialogue opens on arrival.
+                                MCcontrol.GoTo(L);
                                 isEnded = true;
                                 break;
                             }
@@ -260,7 +261,7 @@ public class JDialogManager
                         {
                             if (loca != null && loca.Name.Equals(ja.IDrecipient))
                             {
-                                Msgs.text += "\nLocation " + ja.IDrecipient + "changed status";
+                                Msgs.text += "\nLocation " + ja.IDrecipient + " changed status";
                                 // The unlock state is saved before the location object is toggled.
                                 // Every location with a matching name is changed.
                                 DS.SaveLoc(loca.Name, ja.isIt);

@@ -259,6 +259,7 @@ public class JGlobal : MonoBehaviour
         // fight is replaced here.
         Foe = UM.GetUnitByName(JMC.SelectedFoe);
         JDC.LoadDiag(JMC.Destination.DialogFile, Foe, Player, UM.Units, UM.IW.Items, DS, JMC.Locs);
+        JDC.JDM.BindLocs(JMC);
         JDC.Selector = Selector_diag;
 
         Foe.transform.parent = UnitsRoot;

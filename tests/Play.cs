@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -39,6 +40,17 @@ public abstract class Play : IDisposable
         Sh.Start();
         return Do("click New Game");
     }
+
+    /// <summary>Picks the shown option with that text by keys, plays it and waits for its lines.</summary>
+    protected string Choose(string option)
+    {
+        int i = Options().IndexOf(option);
+        Assert.True(i >= 0, option + " is not shown");
+        for (int k = 0; k <= i; k++) Do("key DownArrow");
+        return Do("key Return", "wait 15");
+    }
+
+    protected static List<string> Options() => Find<JDialogClass>().JDM.ActiveOptions.ConvertAll(o => o.selectionText);
 
     protected static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
     protected static Unit U(string name) => UnitManager.UMRef.GetUnitByName(name);
