@@ -192,7 +192,7 @@ public class MapControl : MonoBehaviour
                 GoToInstant(Selected);
             }
 
-            if (time >= 0)
+            if (time > 0)
             {
                 isTraveling = true;
                 

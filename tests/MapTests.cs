@@ -61,4 +61,15 @@ public class MapTests : Play
         Assert.Equal("Show me your goods.", jdm.CurOption.selectionText);
         Assert.Contains("They say: A bandit hides in the cave", Do("key DownArrow", "key Return"));
     }
+
+    [Fact]
+    public void ATravelOfNoDistanceArrivesAtOnce()
+    {
+        NewGame();
+        Find<MapControl>().GoToInstant("Arena", false);
+        Assert.Contains("Dialogue: The arena.", Do("click Arena", "wait 1"));
+        Do("wait 6");
+        Choose("Leave.");
+        Assert.Contains("Dialogue: Oakford.", Do("click Village", "wait 3"));
+    }
 }
