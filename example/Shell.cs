@@ -14,7 +14,7 @@ public class Shell
 {
     public const float Step = 0.01f;
     public const string Help = "commands: click NAME (or PANEL/NAME), key KEYCODE, wait SECONDS, look, quit\n";
-    Dictionary<Component, string> shown = new Dictionary<Component, string>();
+    HashSet<string> shown = new HashSet<string>();
 
     /// <summary>Loads the first scene and shows it.</summary>
     public string Start()
@@ -84,19 +84,19 @@ public class Shell
         return Object.FindObjectsOfType<Transform>().Where(t => OnScreen(t) && Same(t.name)).Select(t => t.gameObject).FirstOrDefault();
     }
 
-    /// <summary>What is on screen, all of it or only what changed since the last call.</summary>
+    /// <summary>What is on screen, all of it or only what was not there at the last call.</summary>
     string Screen(bool all)
     {
-        var now = new Dictionary<Component, string>();
+        var now = new List<string>();
         foreach (Text t in Object.FindObjectsOfType<Text>().Where(t => OnScreen(t) && t.text.Trim().Length > 0))
-            now[t] = t.transform.parent?.GetComponent<Button>() != null ? "[" + t.text + "]" : t.name + ": " + t.text.TrimEnd().Replace("\n", "\n    ");
+            now.Add(t.transform.parent?.GetComponent<Button>() != null ? "[" + t.text + "]" : t.name + ": " + t.text.TrimEnd().Replace("\n", "\n    "));
         foreach (Image i in Object.FindObjectsOfType<Image>().Where(i => OnScreen(i) && i.name.EndsWith("Bar")))
-            now[i] = i.name + ": " + Math.Round(i.fillAmount * 100) + "%";
+            now.Add(i.name + ": " + Math.Round(i.fillAmount * 100) + "%");
         var sb = new StringBuilder();
-        foreach (var e in now.Where(e => all || !shown.TryGetValue(e.Key, out string was) || was != e.Value)) sb.AppendLine(e.Value);
+        foreach (string line in now.Where(line => all || !shown.Contains(line))) sb.AppendLine(line);
         foreach (string s in Host.Shown) sb.AppendLine("* " + s);
         Host.Shown.Clear();
-        shown = now;
+        shown = new HashSet<string>(now);
         return sb.ToString();
     }
 }
