@@ -214,7 +214,7 @@ namespace UnityEngine
         public static float deltaTime;
     }
 
-    public enum KeyCode { None, Space, Return, Escape, UpArrow, DownArrow, LeftArrow, RightArrow, C, I, X, Z, F1, F5, F12, Menu }
+    public enum KeyCode { Space, Return, Escape, UpArrow, DownArrow, LeftArrow, RightArrow, C, I, X, Z, F1, F5, F12, Menu }
 
     public static class Input
     {

@@ -58,13 +58,12 @@ namespace UnityEngine
         internal bool keep;
         bool active = true;
 
-        /// <summary>With typeof(RectTransform) among the types the object is made for UI.</summary>
+        /// <summary>Made for UI, with typeof(RectTransform), its transform is a RectTransform.</summary>
         public GameObject(string name, params Type[] types)
         {
             this.name = name;
             Host.Objects.Add(this);
             Attach(types.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform());
-            foreach (Type t in types.Where(t => t != typeof(RectTransform))) Attach((Component)Activator.CreateInstance(t));
         }
 
         public Transform transform => (Transform)components[0];
@@ -191,7 +190,6 @@ namespace UnityEngine
         }
 
         public Transform GetChild(int index) => children[index];
-        public int childCount => children.Count;
 
         /// <summary>World position: the sum of the local positions up the parents.</summary>
         public Vector3 position

@@ -115,7 +115,7 @@ namespace UnityEngine
             {
                 Type t = f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments().Last() : f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
                 bool dictionary = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(Dictionary<,>);
-                return (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !dictionary && !typeof(Object).IsAssignableFrom(t);
+                return (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !dictionary && !typeof(Object).IsAssignableFrom(t);
             }
 
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)

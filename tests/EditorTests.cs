@@ -36,6 +36,18 @@ public class EditorTests : Play
     }
 
     [Fact]
+    public void JDialogManagerLoadsADialogueIntoTheGivenJDialog()
+    {
+        new JDialogManager(null).LoadFromJson("arena", out JDialog jd);
+        Assert.Equal("Gorm", jd.IDspeaker);
+        Assert.Equal(15, jd.Options.Count);
+        Assert.Equal(CaseSub.NOTOR, jd.Options[2].Case.Subcases[0].SubCaseOperand);
+        Assert.Equal(0.3f, jd.MyColor.b);
+        jd.r = "red";
+        Assert.Equal(0f, jd.MyColor.r);
+    }
+
+    [Fact]
     public void JOptionCloneIsIndependent()
     {
         var jo = new JOption { selectionText = "Hi" };

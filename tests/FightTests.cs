@@ -33,7 +33,7 @@ public class FightTests : Play
         Assert.Equal(0, U("Bandit").GetGold());
         Assert.Equal(1, U("player").GetCount("Mask"));
         Assert.Empty(U("Bandit").BackPack);
-        Assert.True(Find<JBattle>().FoeActionMark.transform.parent.childCount > 2);
+        Assert.True(Find<JBattle>().FoeActionMark.transform.parent.GetComponentsInChildren<TimeMarker>(true).Length > 1);
 
         JBattle jb = Find<JBattle>();
         Assert.Contains("Dialogue: The north road.", Do("wait 111"));
