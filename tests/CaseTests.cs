@@ -7,8 +7,7 @@ public class CaseTests : Play
 {
     JDialogManager Arena()
     {
-        NewGame();
-        Do("click Arena", "wait 15");
+        Visit("Arena");
         return Find<JDialogClass>().JDM;
     }
 

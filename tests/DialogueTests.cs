@@ -32,8 +32,7 @@ public class DialogueTests : Play
     [Fact]
     public void QuestStatesPickTheVillageOptions()
     {
-        NewGame();
-        Do("click Village", "wait 15");
+        Visit("Village");
         U("player").SpawItem("Mask", 1);
         Choose("Any work for me?");
         Assert.Equal(new List<string> { "Show me your goods.", "Here is the bandit's mask.", "I give up on the bandit.", "Goodbye." }, Options());
@@ -52,8 +51,7 @@ public class DialogueTests : Play
     [Fact]
     public void TakingTheJobSetsQuestMemoryAndOpensTheCave()
     {
-        NewGame();
-        Do("click Village", "wait 15");
+        Visit("Village");
         string job = Choose("Any work for me?");
         Assert.Contains("Location Cave changed status", job);
         Assert.Equal(1, Find<DataSaver>().Quests.Find(q => q.name == "bandit").status);
@@ -69,8 +67,7 @@ public class DialogueTests : Play
     [Fact]
     public void LessonsGroupsSecretsWoundsAndTheWalkToTheVillage()
     {
-        NewGame();
-        Assert.Contains("* Gorm: ZornHau", Do("click Arena", "wait 15"));
+        Assert.Contains("* Gorm: ZornHau", Visit("Arena"));
         Choose("Teach me.");
         Assert.Contains("Show me the high guard.", Options());
         Assert.Contains("* Gorm: ZornHau", Choose("Show me the high guard."));

@@ -7,8 +7,8 @@ public class FightTests : Play
 {
     JBattle Road()
     {
-        NewGame();
-        Do("click REC", "wait 2", "key F1");
+        Visit("REC", "wait 2");
+        Do("key F1");
         return Find<JBattle>();
     }
 
@@ -24,8 +24,7 @@ public class FightTests : Play
     [Fact]
     public void AWonFightMovesTheLootAndReturnsToTheDialogue()
     {
-        NewGame();
-        Do("click REC", "wait 2");
+        Visit("REC", "wait 2");
         string fight = string.Empty;
         for (int i = 0; i < 60 && !fight.Contains("Result"); i++) fight += Do("key RightArrow");
         Assert.Contains("Result: Player wins!\n    +8gp\n     Mask", fight);

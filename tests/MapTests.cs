@@ -41,8 +41,7 @@ public class MapTests : Play
     [Fact]
     public void TheRoadStartsAFight()
     {
-        NewGame();
-        Assert.Contains("[End turn]", Do("click REC", "wait 2"));
+        Assert.Contains("[End turn]", Visit("REC", "wait 2"));
         Assert.True(Find<JBattle>().enabled);
         Assert.Equal(U("Bandit"), Find<JBattle>().Foe);
     }
@@ -50,8 +49,7 @@ public class MapTests : Play
     [Fact]
     public void SelectionWrapsAndReturnPlaysTheChosenOption()
     {
-        NewGame();
-        Do("click Village", "wait 15");
+        Visit("Village");
         JDialogManager jdm = Find<JDialogClass>().JDM;
         Do("key Return");
         Assert.False(jdm.isEnded);

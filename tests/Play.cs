@@ -41,6 +41,13 @@ public abstract class Play : IDisposable
         return Do("click New Game");
     }
 
+    /// <summary>Starts a new game, clicks the location and waits for its dialogue (or fight) to be under way.</summary>
+    protected string Visit(string location, string wait = "wait 15")
+    {
+        NewGame();
+        return Do("click " + location, wait);
+    }
+
     /// <summary>Picks the shown option with that text by keys, plays it and waits for its lines.</summary>
     protected string Choose(string option)
     {

@@ -9,8 +9,7 @@ public class SaveTests : Play
     [Fact]
     public void EscapeSavesAndQuitsAndContinueRestoresTheGame()
     {
-        NewGame();
-        Do("click Village", "wait 15");
+        Visit("Village");
         Choose("Any work for me?");
         Choose("Goodbye.");
         U("player").HP = 2;
@@ -36,8 +35,7 @@ public class SaveTests : Play
     [Fact]
     public void TheCountdownHealsTheWeakAndReturnsToTheMap()
     {
-        NewGame();
-        Do("click Arena", "wait 15");
+        Visit("Arena");
         U("player").HP = 0;
         Choose("Nod.");
         Choose("Crawl away.");

@@ -7,8 +7,7 @@ public class TradeTests : Play
     [Fact]
     public void BuyAndSellAtTheSellersPriceRoundedUp()
     {
-        NewGame();
-        Do("click Village", "wait 15");
+        Visit("Village");
         string shop = Choose("Show me your goods.");
         Assert.Contains("PlayerGold: 10gp", shop);
         Assert.Contains("TraderGold: 30gp", shop);
