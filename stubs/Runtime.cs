@@ -61,7 +61,7 @@ namespace UnityEngine
     public static class Application
     {
         /// <summary>As Unity's on Linux, under the user's local application data; settable.</summary>
-        public static string persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "unity3d", "DefaultCompany", "Game");
+        public static string persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "unity3d", "DefaultCompany", "Game");
         public static void Quit() => Host.QuitRequested = true;
     }
 
