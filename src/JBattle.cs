@@ -826,7 +826,7 @@ public class JBattle : MonoBehaviour {
 					ReduceFoeHP();
 				}
 				
-				SetPause(0,false);
+				SetPause(isEndScreen ? Pause : 0,false);
 				RageQTE = MaxPauseDefault*.5f;
 				
 			}

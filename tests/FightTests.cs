@@ -94,4 +94,18 @@ public class FightTests : Play
         Assert.False(jb.enabled);
         Assert.Equal(3, U("player").HP);
     }
+
+    [Fact]
+    public void APausesEndThatTakesTheLastHPLeavesTheFightStoppedOnTheLootScreen()
+    {
+        NewGame();
+        U("player").HP = 1;
+        Do("click REC", "wait 2");
+        JBattle jb = Find<JBattle>();
+        Assert.Contains("Result: Bandit wins.", Do("key Z", "wait 3"));
+        Assert.DoesNotContain("Wounded", Do("wait 20"));
+        Assert.Equal(0f, jb.PHPBar.fillAmount);
+        Do("wait 100");
+        Assert.Equal(0, U("player").HP);
+    }
 }
