@@ -335,6 +335,7 @@ public class JGlobal : MonoBehaviour
                 // again on the next frame.
                 if (JDC.isEnded)
                 {
+                    CloseShop();
                     isDialog = false;
                     Foe = null;
                     
@@ -571,9 +572,8 @@ public class JGlobal : MonoBehaviour
             {
                 string txt = string.Empty;
                 PocketItem ii = Player.BackPack[i];
-                // The shown price is the unrounded cost times the bonus, while the sale charges
-                // that value rounded up.
-                txt = ii.iName + "     x" + ii.Qnty + " [" + (ii.Cost * Player.JU.ShoppingBonus) + "]" + Player.Coins.iDesc;
+                // The shown price is the one the sale charges: the cost times the bonus, rounded up.
+                txt = ii.iName + "     x" + ii.Qnty + " [" + Mathf.CeilToInt(ii.Cost * Player.JU.ShoppingBonus) + "]" + Player.Coins.iDesc;
 
                 GameObject NewInvButton = (GameObject)Instantiate(ScrollButt);
                 NewInvButton.transform.SetParent(ScrollContentTrade1.transform);
@@ -601,7 +601,7 @@ public class JGlobal : MonoBehaviour
             {
                 string txt = string.Empty;
                 PocketItem ii = Foe.BackPack[i];
-                txt = ii.iName + "     x" + ii.Qnty + " [" + (ii.Cost * Foe.JU.ShoppingBonus) + "]" + Foe.Coins.iDesc;
+                txt = ii.iName + "     x" + ii.Qnty + " [" + Mathf.CeilToInt(ii.Cost * Foe.JU.ShoppingBonus) + "]" + Foe.Coins.iDesc;
 
                 GameObject NewInvButton = (GameObject)Instantiate(ScrollButt);
                 NewInvButton.transform.SetParent(ScrollContentTrade2.transform);

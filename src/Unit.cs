@@ -183,11 +183,17 @@ public class Unit : MonoBehaviour
     }
 
     /// <summary>
-    /// Gives up n of the selected item for the price; nothing is paid when they are not held.
+    /// Gives up the selected worn item, or n of the selected backpack item, for the price; nothing
+    /// is paid when they are not held.
     /// </summary>
     public void SellItem(int price, int n, ItemCollection IW)
     {
-        if (RemoveItem(GetItemSel(), n))
+        if (WearedSlots.Remove(Selected))
+        {
+            Selected = null;
+            AddGold(price);
+        }
+        else if (RemoveItem(GetItemSel(), n))
         {
             AddGold(price);
         }

@@ -12,13 +12,13 @@ public class TradeTests : Play
         Assert.Contains("PlayerGold: 10gp", shop);
         Assert.Contains("TraderGold: 30gp", shop);
         Assert.Contains("[Bread     x2 [2]gp]", shop);
-        Assert.Contains("[Potion     x3 [7.5]gp]", shop);
+        Assert.Contains("[Potion     x3 [8]gp]", shop);
         Assert.DoesNotContain("[Buy]", shop);
         Assert.DoesNotContain("\nGold:", "\n" + Do("key I"));
 
         string pick = Do("click TraderGoods/Potion");
         Assert.Contains("TradeInfo: Closes small wounds.", pick);
-        Assert.Contains("[*Potion     x3 [7.5]gp*]", pick);
+        Assert.Contains("[*Potion     x3 [8]gp*]", pick);
         Assert.Contains("[Buy]", pick);
         string bought = Do("click Buy");
         Assert.Contains("PlayerGold: 2gp", bought);
@@ -38,6 +38,18 @@ public class TradeTests : Play
 
         Assert.DoesNotContain("TraderGold", Do("click Close shop", "look"));
         Assert.Contains("Show me your goods.", Options());
+
+        Do("key I");
+        Choose("Show me your goods.");
+        Do("click PlayerGoods/Bread", "click Worn/Dagger", "click Sell");
+        Assert.Empty(U("player").WearedSlots);
+        Assert.Equal(12, U("player").GetGold());
+        Assert.Equal(1, U("Mira").GetCount("Dagger"));
+        Assert.Equal(28, U("Mira").GetGold());
+
+        Choose("Goodbye.");
+        Assert.DoesNotContain("TraderGold", Do("look"));
+        Assert.Contains("Gold: 12gp", Do("key I", "key I"));
     }
 
     [Fact]
