@@ -129,7 +129,7 @@ public class JDialogClass : MonoBehaviour
             {
                 // Places the selector by row: row 3 is level with the text box, and each row is
                 // 0.342 units apart, so row 0 sits 1.026 higher.
-                float  delta = -i + 3;
+                float  delta = -(i - deltaOptions) + 3;
                 delta *= 0.342f;
                 Selector.transform.position = TextOutBox.transform.position + new Vector3(0,delta,0);
                 TextOutBox.text += " ";

@@ -91,4 +91,15 @@ public class DialogueTests : Play
         Assert.Equal("village", Find<JDialogClass>().JDM.CurrentDialog.name);
         Assert.Equal("Village", Find<DataSaver>().LastLoc);
     }
+
+    [Fact]
+    public void OnAScrolledListTheSelectorStandsLevelWithTheSelectedRow()
+    {
+        Visit("Arena");
+        Choose("Teach me.");
+        for (int k = 0; k <= Options().IndexOf("Nod."); k++) Do("key DownArrow");
+        JDialogClass jdc = Find<JDialogClass>();
+        Assert.Equal("   Nod.", jdc.TextOutBox.text.Split('\n')[1 + 5]);
+        Assert.Equal(jdc.TextOutBox.transform.position.y + (3 - 5) * 0.342f, Find<JGlobal>().Selector_diag.transform.position.y, 3);
+    }
 }
