@@ -92,7 +92,7 @@ public static class Scenes
         map.TravelerIco = Go("Traveler", map.transform);
         AddLocation(map, "Village", "Oakford village", "Mira", "village", -150, 100, true);
         AddLocation(map, "Arena", "Gorm's arena", "Gorm", "arena", 150, 100, true);
-        AddLocation(map, "Cave", "Bandit cave", "Bandit", "cave", 0, 250, false);
+        AddLocation(map, "Cave", "Bandit cave", "Bandit", "cave", 0, 250, false).REprob = 50;
         AddLocation(map, "REC", "The north road", "Bandit", "rec", 0, -150, true);
 
         JGlobal jg = new GameObject("Game").AddComponent<JGlobal>();
@@ -195,7 +195,7 @@ public static class Scenes
         jb.ResText = Label("Result", loot);
     }
 
-    static void AddLocation(MapControl map, string name, string label, string foe, string dialog, float x, float y, bool open)
+    static Location AddLocation(MapControl map, string name, string label, string foe, string dialog, float x, float y, bool open)
     {
         GameObject g = Go(name, map.transform, x, y, open);
         Location l = g.AddComponent<Location>();
@@ -205,6 +205,7 @@ public static class Scenes
         l.isOpened = open;
         l.Back = new Sprite();
         g.AddComponent<Text>().text = label;
+        return l;
     }
 
     static void BuildLooseWait()

@@ -171,6 +171,15 @@ public class MapControl : MonoBehaviour
             {
                 isREC = false;
             }
+
+            // REprob is the chance in percent that an encounter with the location's foe stops
+            // the travel, when the time left falls to recT.
+            if (L.REprob > 0 && Random.Range(0, 100) < L.REprob)
+            {
+                isREC = true;
+                recT = Random.Range(0f, time);
+                SelectedFoe = L.Foe;
+            }
         }
     }
 

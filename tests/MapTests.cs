@@ -47,6 +47,19 @@ public class MapTests : Play
     }
 
     [Fact]
+    public void AnEncounterStopsATravelBeforeArrivalAndStartsAFightWithTheLocationsFoe()
+    {
+        NewGame();
+        MapControl map = Find<MapControl>();
+        map.Locs.Find(l => l.Name == "Arena").REprob = 100;
+        Assert.Contains("[End turn]", Do("click Arena", "wait 3"));
+        Assert.Equal(U("Gorm"), Find<JBattle>().Foe);
+        Assert.Equal("REC", map.Destination.Name);
+        Assert.NotEqual("Arena", map.LastLoc);
+        Assert.True(map.TravelerIco.transform.localPosition.x < 150);
+    }
+
+    [Fact]
     public void SelectionWrapsAndReturnPlaysTheChosenOption()
     {
         Visit("Village");
