@@ -73,7 +73,7 @@ public class DataSaver : MonoBehaviour
     public void LoadQuestsFromjson()
     {
         TextAsset js = (TextAsset)Resources.Load("quests", typeof(TextAsset));
-        if (!js) { Debug.Log("Could not load text asset "); }
+        if (!js) { Debug.Log("Could not load text asset "); return; }
         // Quests starts empty, so an asset without a Quests field leaves no stale entries.
         Quests = new List<QuestMemo>();
         JsonUtility.FromJsonOverwrite(js.ToString(), this);

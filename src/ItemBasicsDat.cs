@@ -64,7 +64,7 @@ public class ItemCollection
     public void LoadFromJson(string name)
     {
         TextAsset js = (TextAsset)Resources.Load(name, typeof(TextAsset));
-        if (!js) { Debug.Log("Could not load text asset "); }
+        if (!js) { Debug.Log("Could not load text asset "); return; }
         Items = new List<PocketItem>();
         Wearables = new List<WearableItem>();
         JsonUtility.FromJsonOverwrite(js.ToString(), this);

@@ -420,6 +420,7 @@ public class JBattle : MonoBehaviour {
 						if (!BlockPS.isPlaying) {
 						if (DG==GUARD.RAISE) {
 							BlockPS.transform.localPosition = new Vector3(0,100f,0);
+							BlockPS.Play();
 						}
 						
 						if (DG==GUARD.MID) {
@@ -851,11 +852,13 @@ public class JBattle : MonoBehaviour {
 			if (FoeBS.RageTokens == 6) {
 				FHP--;
 				FoeBS.RageTokens=0;
+				CheckDeath();
 			}
 
 			if (PlayerBS.RageTokens == 6) {
 				PHP--;
 				PlayerBS.RageTokens=0;
+				CheckDeath();
 			}
 			
 			if (FoeAction>0) FoeAction-=dt;

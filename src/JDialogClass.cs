@@ -105,6 +105,8 @@ public class JDialogClass : MonoBehaviour
         {
             TextOutBox.text ="...";
             JDM.IterateDialog();
+            // The choice is cleared, so the next list shows from its top.
+            deltaOptions = 0;
             
             if (JDM.PrasesStack.Count > 0) isTalking = true;
             else isTalking = false;

@@ -399,6 +399,8 @@ public class JDialogManager
             else
             {
                 while ((slt > 0) && (phrasalCollector[slt - 1] != ' ') && (phrasalCollector[slt - 1] != '\n')) slt--;
+                // Without a space or line break in the chunk, the phrase is cut at the chunk's end.
+                if (slt == 0) slt = slots;
                 letter = phrasalCollector.Substring(0, slt);
                 phrasalCollector = phrasalCollector.Remove(0, slt);
                 slt = slots;            
@@ -709,23 +711,25 @@ public class JDialogManager
 
     public void LoadFromJson(string name, out JDialog JD)
     {
-        // A missing asset is only logged. The following ToString then fails on the null asset.
+        // A missing asset is only logged, and JD stays an empty dialogue.
         var jsonFile = Resources.Load(name, typeof(TextAsset));
+        JD = new JDialog();
         if (jsonFile == null)
         {
             Debug.Log("Could not load text asset ");
+            return;
         }
-        JD = new JDialog();
         JsonUtility.FromJsonOverwrite(jsonFile.ToString(), JD);        
     }
     public void LoadFromJson(string name)
     {
         var jsonFile = Resources.Load(name, typeof(TextAsset));
+        CurrentDialog = new JDialog();
         if (jsonFile == null)
         {
             Debug.Log("Could not load text asset ");
+            return;
         }
-        CurrentDialog = new JDialog();
         JsonUtility.FromJsonOverwrite(jsonFile.ToString(), CurrentDialog);        
     }
 }

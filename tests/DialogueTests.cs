@@ -27,6 +27,16 @@ public class DialogueTests : Play
         ds.ModQuest("rope", 2);
         Choose("Teach me.");
         Assert.Equal(new List<string> { "Let's spar a little.", "I need rest.", "What about the cave?", "Teach me.", "Show me the high guard.", "Enough lessons.", "Any secrets?", "Nod.", "Crawl away." }, Options());
+
+        p.HP = 2;
+        ds.ModQuest("rope", 1);
+        Choose("Nod.");
+        for (int k = 0; k <= Options().IndexOf("Nod."); k++) Do("key DownArrow");
+        p.HP = 0;
+        Find<JGlobal>().JMC.Locs.Find(l => l.Name == "Cave").Activate(false);
+        Do("key Return", "wait 15");
+        Assert.Equal(9, Options().Count);
+        Assert.StartsWith("\n  Let's spar a little.", Find<JDialogClass>().TextOutBox.text);
     }
 
     [Fact]

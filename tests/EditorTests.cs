@@ -45,6 +45,8 @@ public class EditorTests : Play
         Assert.Equal(0.3f, jd.MyColor.b);
         jd.r = "red";
         Assert.Equal(0f, jd.MyColor.r);
+        new JDialogManager(null).LoadFromJson("missing", out jd);
+        Assert.Null(jd.IDspeaker);
     }
 
     [Fact]

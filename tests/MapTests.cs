@@ -36,6 +36,14 @@ public class MapTests : Play
         Assert.Contains("They say: you have the coin.", Do("key Space"));
         Assert.Contains("You say: Good day, Mira.", Do("key Space"));
         Assert.Contains("\n      Show me your goods.\n      Any work for me?\n      Goodbye.", Do("key Space"));
+
+        string word = new string('a', 120);
+        File.WriteAllText("Assets/Resources/village.json", File.ReadAllText("Assets/Resources/village.json").Replace("Good day, Mira.", word));
+        Choose("Goodbye.");
+        Do("click Village", "wait 1.5", "key Space");
+        Assert.Contains("You say: " + word.Substring(0, 110), Do("key Space"));
+        Assert.Contains("You say: aaaaaaaaaa\n", Do("key Space"));
+        Assert.Contains("\n      Show me your goods.\n      Any work for me?\n      Goodbye.", Do("key Space"));
     }
 
     [Fact]
