@@ -31,10 +31,9 @@ public class DialogueTests : Play
         p.HP = 2;
         ds.ModQuest("rope", 1);
         Choose("Nod.");
-        for (int k = 0; k <= Options().IndexOf("Nod."); k++) Do("key DownArrow");
         p.HP = 0;
         Find<JGlobal>().JMC.Locs.Find(l => l.Name == "Cave").Activate(false);
-        Do("key Return", "wait 15");
+        Choose("Nod.");
         Assert.Equal(9, Options().Count);
         Assert.StartsWith("\n  Let's spar a little.", Find<JDialogClass>().TextOutBox.text);
     }

@@ -42,7 +42,7 @@ public class MapTests : Play
         Choose("Goodbye.");
         Do("click Village", "wait 1.5", "key Space");
         Assert.Contains("You say: " + word.Substring(0, 110), Do("key Space"));
-        Assert.Contains("You say: aaaaaaaaaa\n", Do("key Space"));
+        Assert.Contains("You say: " + word.Substring(110) + "\n", Do("key Space"));
         Assert.Contains("\n      Show me your goods.\n      Any work for me?\n      Goodbye.", Do("key Space"));
     }
 
