@@ -57,9 +57,7 @@ public abstract class ItemBase : ItemInterface
     /// </summary>
     public AdditionItemData GetData()
     {
-        AdditionItemData a = null;
-  
-        return a;
+        return null;
     }
 
     public ItemBase Clone()

@@ -4,8 +4,8 @@ using UnityEngine;
 
 public interface ItemInterface
 {
-    abstract public ItemBase Clone();
-    abstract public AdditionItemData GetData();
+    ItemBase Clone();
+    AdditionItemData GetData();
 }
 
 [System.Serializable]
@@ -38,9 +38,7 @@ public class ItemCollection
     /// </summary>
     public PocketItem FindItem(string N)
     {
-        PocketItem p = null;
-        p = Items.Find(x => x.iName.Equals(N));
-        return p;
+        return Items.Find(x => x.iName.Equals(N));
     }
 
     public void SaveToJson(string name)

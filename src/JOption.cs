@@ -52,9 +52,8 @@ public class JOption {
 	 /// back.
 	 /// </summary>
 	 public JOption Clone() {
-        JOption newJO = null;
         string json = JsonUtility.ToJson(this);
-        newJO = JsonUtility.FromJson<JOption>(json);
+        JOption newJO = JsonUtility.FromJson<JOption>(json);
         newJO.parent = newJO;
         return newJO;
     }
