@@ -91,8 +91,6 @@ public class JDialogManager
         if (ActionStack.Count > 0)
         {
             int tmpToInt=-1;
-            int wrt = -1;
-            int tmpGrp = 0;
             Unit tmp;
             string tmpID=string.Empty;
 
@@ -162,8 +160,7 @@ public class JDialogManager
                                 
                                 if (tmpToInt >= 0)
                                 {
-                                    int wnds = ja.Qnty;
-                                    tmp.WoundMe(-wnds);
+                                    tmp.WoundMe(-ja.Qnty);
                                 }
                                 Debug.Log("removing " + ja.IDrecipient + " " + ja.IDdonor + " wounds " + ja.Qnty);
                             }
@@ -278,7 +275,6 @@ public class JDialogManager
                             if (jor.GroupID==tmpToInt)
                             {
                                 jor.isEnabled = ja.isIt;
-                                if (ja.isIt) tmpGrp = tmpToInt;
                             }
                         }
                         break;
@@ -475,8 +471,6 @@ public class JDialogManager
     public bool CheckCase(JSubCase jsc)
     {
         bool check =false;
-        int intTemp = -1;
-        int grpn = -1;
         Unit tmp = null;
         string tmpID = jsc.IDrecipient;
         
@@ -651,8 +645,7 @@ public class JDialogManager
     /// </summary>
     private bool CheckCases(JOption jo)
     {
-        bool result = false;
-        result = CheckCase(jo.Case);
+        bool result = CheckCase(jo.Case);
         foreach (JSubCase jc in jo.Case.Subcases)
         {
             bool preresult = CheckCase(jc);
