@@ -144,7 +144,7 @@ public class JGlobal : MonoBehaviour
             if (!isInvManagment)
             {
                 isInvManagment = true;
-                PlayerInv.transform.DOMoveX(-0f, 0.5f);
+                PlayerInv.transform.DOMoveX(0f, 0.5f);
             }
             else
             {
@@ -480,8 +480,7 @@ public class JGlobal : MonoBehaviour
 
         foreach (PocketItem ii in Player.WearedSlots)
         {
-            string txt = string.Empty;
-            txt = ii.iName;
+            string txt = ii.iName;
             
             if (ii.GetType() == typeof(WearableItem))
             {
@@ -492,7 +491,7 @@ public class JGlobal : MonoBehaviour
                 }
             }
                       
-            GameObject NewInvButton = (GameObject)Instantiate(ScrollButt);
+            GameObject NewInvButton = Instantiate(ScrollButt);
             NewInvButton.transform.SetParent(Weared.transform);
             NewInvButton.transform.localScale = new Vector3(1f, 1f, 1f);
             // Each button captures its own item, so a click selects the item that button shows.
@@ -514,13 +513,12 @@ public class JGlobal : MonoBehaviour
 
         for (int i = 0; i < Player.BackPack.Count; i++)
         {
-            string txt = string.Empty;
             // The item is copied to a local inside the loop so each listener captures its own
             // item, not the loop index.
             PocketItem ii = Player.BackPack[i];
-            txt = ii.iName + "     x" + ii.Qnty;
+            string txt = ii.iName + "     x" + ii.Qnty;
 
-            GameObject NewInvButton = (GameObject)Instantiate(ScrollButt);
+            GameObject NewInvButton = Instantiate(ScrollButt);
             NewInvButton.transform.SetParent(ScrollContentPlayer.transform);
             NewInvButton.transform.localScale = new Vector3(1f, 1f, 1f);
             NewInvButton.GetComponent<Button>().onClick.AddListener(() => OnItemSelectInInv(ii));
@@ -570,12 +568,11 @@ public class JGlobal : MonoBehaviour
 
             for (int i = 0; i < Player.BackPack.Count; i++)
             {
-                string txt = string.Empty;
                 PocketItem ii = Player.BackPack[i];
                 // The shown price is the one the sale charges: the cost times the bonus, rounded up.
-                txt = ii.iName + "     x" + ii.Qnty + " [" + Mathf.CeilToInt(ii.Cost * Player.JU.ShoppingBonus) + "]" + Player.Coins.iDesc;
+                string txt = ii.iName + "     x" + ii.Qnty + " [" + Mathf.CeilToInt(ii.Cost * Player.JU.ShoppingBonus) + "]" + Player.Coins.iDesc;
 
-                GameObject NewInvButton = (GameObject)Instantiate(ScrollButt);
+                GameObject NewInvButton = Instantiate(ScrollButt);
                 NewInvButton.transform.SetParent(ScrollContentTrade1.transform);
                 NewInvButton.transform.localScale = new Vector3(1f, 1f, 1f);
                 NewInvButton.GetComponent<Button>().onClick.AddListener(() => OnItemTransfer(Player, ii, SellButton));
@@ -599,11 +596,10 @@ public class JGlobal : MonoBehaviour
 
             for (int i = 0; i < Foe.BackPack.Count; i++)
             {
-                string txt = string.Empty;
                 PocketItem ii = Foe.BackPack[i];
-                txt = ii.iName + "     x" + ii.Qnty + " [" + Mathf.CeilToInt(ii.Cost * Foe.JU.ShoppingBonus) + "]" + Foe.Coins.iDesc;
+                string txt = ii.iName + "     x" + ii.Qnty + " [" + Mathf.CeilToInt(ii.Cost * Foe.JU.ShoppingBonus) + "]" + Foe.Coins.iDesc;
 
-                GameObject NewInvButton = (GameObject)Instantiate(ScrollButt);
+                GameObject NewInvButton = Instantiate(ScrollButt);
                 NewInvButton.transform.SetParent(ScrollContentTrade2.transform);
                 NewInvButton.transform.localScale = new Vector3(1f, 1f, 1f);
                 NewInvButton.GetComponent<Button>().onClick.AddListener(() => OnItemTransfer(Foe, ii, BuyButton));
