@@ -481,11 +481,8 @@ public class JBattle : MonoBehaviour {
 	
 	
 	void GenFoeActions(List <Triplet<GameObject,float>> LL, GameObject M) {
-		int N;
-		N = MaxAttacks;
-		N = Mathf.Min(MaxAttacks,FoeBS.AP);
-		float tgap;
-		tgap = MaxTime/(N+1);
+		int N = Mathf.Min(MaxAttacks,FoeBS.AP);
+		float tgap = MaxTime/(N+1);
 		float tbias=tgap*0.5f;
 		
 		// Turns seconds into bar pixels. The bar spans -200..200, so 400/MaxTime pixels per
@@ -494,10 +491,8 @@ public class JBattle : MonoBehaviour {
 		
 		for (int i=0;i<N;i++) {
 			
-			float dtt;
-			
 			// dtt is computed here but never applied, so the mark positions come only from tbias.
-			dtt = tgap*Random.Range(.700f,1f);
+			float dtt = tgap*Random.Range(.700f,1f);
 			
 			GameObject cc = Instantiate(M);
 			cc.transform.parent = M.transform.parent;
@@ -556,9 +551,7 @@ public class JBattle : MonoBehaviour {
 	/// matching the codes 0..3.
 	/// </summary>
 	void FoeMachine(GUARD G) {
-		int tm=0;
-		tm = ((int) G)-1;
-		FoeMachine(tm);
+		FoeMachine((int)G - 1);
 	}
 	
 	/// <summary>
@@ -769,10 +762,8 @@ public class JBattle : MonoBehaviour {
 			if (Input.GetKeyDown (KeyCode.C )){JoyButtons(5);}	
 			
 			if (Input.GetKeyDown (KeyCode.X )){UseRage();}
-			float PausePerct = 0.5f;
-			
 			// Clash meter as a fraction of the pause; the bar goes from red to green as it fills.
-			PausePerct = RageQTE/MaxPause;
+			float PausePerct = RageQTE/MaxPause;
 			
 			RageBar.color = new Color(1-PausePerct,PausePerct,0.10f);
 			
@@ -954,7 +945,7 @@ public class JBattle : MonoBehaviour {
 						if (T<attspan && T>=0) {
 							// The foe plays each shown mark as the gauge runs back across it, but
 							// only when its previous action has finished.
-							if ((FoeAction<=0) && (FoeAction<=0) ) {								
+							if (FoeAction<=0) {								
 								FoeMachine(item.t);}
 						}
 						
