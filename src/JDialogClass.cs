@@ -91,7 +91,7 @@ public class JDialogClass : MonoBehaviour
         if(isReady)
         {
             JDM.ShowIntro();
-            if (JDM.PrasesStack.Count > 0) isTalking = true;
+            if (JDM.PhrasesStack.Count > 0) isTalking = true;
             else isTalking = false;
             StartCoroutine(Phrasal());
 
@@ -108,7 +108,7 @@ public class JDialogClass : MonoBehaviour
             // The choice is cleared, so the next list shows from its top.
             deltaOptions = 0;
             
-            if (JDM.PrasesStack.Count > 0) isTalking = true;
+            if (JDM.PhrasesStack.Count > 0) isTalking = true;
             else isTalking = false;
             StartCoroutine(Phrasal());
         }

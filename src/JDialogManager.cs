@@ -15,7 +15,7 @@ public class JDialogManager
     public JOption CurOption;
     public List<JOption> ActiveOptions;
     public List<JAction> ActionStack;
-    public List<JPhrase> PrasesStack;
+    public List<JPhrase> PhrasesStack;
     public int CurSel;
     public bool isEnded;
     public Text FT;
@@ -31,7 +31,7 @@ public class JDialogManager
     public bool isShop;
 
     string phrasalCollector;
-    string pharasalTarget;
+    string phrasalTarget;
 
     public List<Unit> Units;
     public List<PocketItem> ItemLib;
@@ -43,14 +43,14 @@ public class JDialogManager
     {
         DS = ds;
         phrasalCollector = string.Empty;
-        pharasalTarget = "player";
+        phrasalTarget = "player";
         CurOption = null;
         isReadyToSel = true;
         isEnded = false;
         CurSel = -1;
         ActiveOptions = new List<JOption>();
         ActionStack = new List<JAction>();
-        PrasesStack = new List<JPhrase>();
+        PhrasesStack = new List<JPhrase>();
     }
 
     public void SetPlayer(Unit P)
@@ -360,13 +360,13 @@ public class JDialogManager
     /// </summary>
     public int ShowText()
     {
-        Debug.Log("Showing texts "+PrasesStack.Count);
+        Debug.Log("Showing texts "+PhrasesStack.Count);
         int symbols = 0;
         // A chunk holds at most 110 characters. A phrase of 110 characters or fewer is shown whole
         // and removed from the stack.
         int slots = 110;
         int slt = slots;
-        if (PrasesStack.Count == 0)
+        if (PhrasesStack.Count == 0)
         {
             PT.gameObject.SetActive(false);
             FT.gameObject.SetActive(false);
@@ -374,49 +374,49 @@ public class JDialogManager
         }
         else
         {
-            string letter = string.Empty;
+            string chunk = string.Empty;
             // A new phrase is taken only after the previous one has been fully consumed. Its
             // teller and emotion bubble apply to all of its chunks.
             if (phrasalCollector.Length == 0)
             {
-                phrasalCollector = PrasesStack[0].Text;
-                pharasalTarget = PrasesStack[0].IDteller;
+                phrasalCollector = PhrasesStack[0].Text;
+                phrasalTarget = PhrasesStack[0].IDteller;
                 // The emotion value indexes Bubles directly, so that list needs one sprite per
                 // EmoType value.
-                Pbubl.sprite = Bubles[(int)PrasesStack[0].ET];
-                Fbubl.sprite = Bubles[(int)PrasesStack[0].ET];
+                Pbubl.sprite = Bubles[(int)PhrasesStack[0].ET];
+                Fbubl.sprite = Bubles[(int)PhrasesStack[0].ET];
             }
             if (phrasalCollector.Length <= slt)
             {
-                letter = phrasalCollector;
+                chunk = phrasalCollector;
                 phrasalCollector = string.Empty;
-                PrasesStack.RemoveAt(0);
+                PhrasesStack.RemoveAt(0);
             }
             else
             {
                 while ((slt > 0) && (phrasalCollector[slt - 1] != ' ') && (phrasalCollector[slt - 1] != '\n')) slt--;
                 // Without a space or line break in the chunk, the phrase is cut at the chunk's end.
                 if (slt == 0) slt = slots;
-                letter = phrasalCollector.Substring(0, slt);
+                chunk = phrasalCollector.Substring(0, slt);
                 phrasalCollector = phrasalCollector.Remove(0, slt);
                 slt = slots;            
             }
             isReadyToSel = false;
             FT.color = CurrentDialog.MyColor;
-            symbols = letter.Length;
+            symbols = chunk.Length;
             // Only the teller "foe" uses the foe text. Any other teller, including an unknown one,
             // shows in the player text.
-            if (pharasalTarget.Equals("foe"))
+            if (phrasalTarget.Equals("foe"))
             {
                 PT.gameObject.SetActive(false);
                 FT.gameObject.SetActive(true);
-                FT.text = letter;
+                FT.text = chunk;
             }
             else
             {
                 FT.gameObject.SetActive(false);
                 PT.gameObject.SetActive(true);
-                PT.text = letter;
+                PT.text = chunk;
             }
                 
         }
@@ -437,7 +437,7 @@ public class JDialogManager
             foreach(JPhrase jp in CurOption.Phrases)
             {
                 
-                PrasesStack.Add(jp);
+                PhrasesStack.Add(jp);
             }             
         }
     }
@@ -448,7 +448,7 @@ public class JDialogManager
     /// </summary>
     public void IterateDialog()
     {
-        PrasesStack.Clear();
+        PhrasesStack.Clear();
         ActionStack.Clear();
         Debug.Log("Iterating Dialog");
         if (CurOption != null)
