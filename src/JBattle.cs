@@ -354,7 +354,7 @@ public class JBattle : MonoBehaviour {
 	/// </summary>
 	private int UnitFirstHits() {
 		
-		int Triple=2;
+		int result=2;
 		
 		//2 - nothing happened
 		//0 - blocked
@@ -377,7 +377,7 @@ public class JBattle : MonoBehaviour {
 		if (DG!=GUARD.RET) {
 			if (AG!=GUARD.NONE && AG!=GUARD.RET) {
 				if (AG!=DG) {
-					if (isPlayerTurn) Triple=1; else Triple=-1;
+					if (isPlayerTurn) result=1; else result=-1;
 				} else {
 					// When a guard matches a strike that came within attspan of the last input,
 					// the defender earns a rage token and the clash meter rises by 0.4.
@@ -393,7 +393,7 @@ public class JBattle : MonoBehaviour {
 					
 					bool isPlayerDual = false;
 					bool isFoeDual = false;
-					Triple=0;
+					result=0;
 					
 					if (FoeBS.RageTokens>2) { 
 						isFoeDual = true;
@@ -411,7 +411,7 @@ public class JBattle : MonoBehaviour {
 						UpfillText("Block&Clash");
 						SetPause(MaxPauseDefault, true);
 						RageQTE = MaxPauseDefault*0.5f;
-						Triple = 0;
+						result = 0;
 					}
 					
 					// The block particles only show when at least one side has three or more
@@ -446,7 +446,7 @@ public class JBattle : MonoBehaviour {
 		PlayerAction=0;
 		FoeAction=0;
 		
-		return Triple;
+		return result;
 		
 	}
 	
