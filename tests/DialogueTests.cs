@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Jobs 4 and 5: the shipped dialogues' conditions and actions, in play.</summary>
+/// <summary>The shipped dialogues' conditions and actions, in play.</summary>
 public class DialogueTests : Play
 {
     [Fact]

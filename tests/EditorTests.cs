@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 11: the calls the editor side makes.</summary>
+/// <summary>The calls the editor side makes.</summary>
 public class EditorTests : Play
 {
     [Fact]

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 8: a fight on the north road against the bandit (CR 2, so the AP and rage bars show).</summary>
+/// <summary>A fight on the north road against the bandit (CR 2, so the AP and rage bars show).</summary>
 public class FightTests : Play
 {
     JBattle Road()

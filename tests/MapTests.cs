@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Jobs 1 to 3: the start menu, the map and the dialogue's flow.</summary>
+/// <summary>The start menu, the map and the dialogue's flow.</summary>
 public class MapTests : Play
 {
     [Fact]

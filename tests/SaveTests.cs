@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Jobs 9 and 10: save and quit, Continue, and the defeat countdown.</summary>
+/// <summary>Save and quit, Continue, and the defeat countdown.</summary>
 public class SaveTests : Play
 {
     [Fact]

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 6 and 7: trading with Mira and the player's inventory, through the scene's buttons and keys.</summary>
+/// <summary>Trading with Mira and the player's inventory, through the scene's buttons and keys.</summary>
 public class TradeTests : Play
 {
     [Fact]
