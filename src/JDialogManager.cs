@@ -716,13 +716,6 @@ public class JDialogManager
     }
     public void LoadFromJson(string name)
     {
-        var jsonFile = Resources.Load(name, typeof(TextAsset));
-        CurrentDialog = new JDialog();
-        if (jsonFile == null)
-        {
-            Debug.Log("Could not load text asset ");
-            return;
-        }
-        JsonUtility.FromJsonOverwrite(jsonFile.ToString(), CurrentDialog);        
+        LoadFromJson(name, out CurrentDialog);
     }
 }
