@@ -13,12 +13,13 @@ public class DialogueTests : Play
         DataSaver ds = Find<DataSaver>();
         Unit p = U("player");
         Do("click Arena", "wait 15");
+        Location cave = Find<JGlobal>().JMC.Locs.Find(l => l.Name == "Cave");
         Assert.Equal(new List<string> { "Fight me!", "Let's spar a little.", "Need anything?", "Teach me.", "Any secrets?", "Nod.", "Walk to the village.", "Leave." }, Options());
 
         p.HP = 2;
         ds.ModQuest("rope", 1);
         p.SpawItem("Rope", 1);
-        Find<JGlobal>().JMC.Locs.Find(l => l.Name == "Cave").Activate(true);
+        cave.Activate(true);
         U("Gorm").OptionsMemory["rope"] = false;
         Choose("Nod.");
         Assert.Equal(new List<string> { "Fight me!", "Let's spar a little.", "I need rest.", "Here is your rope.", "What about the cave?", "Teach me.", "Any secrets?", "Nod.", "Walk to the village.", "Leave." }, Options());
@@ -32,7 +33,7 @@ public class DialogueTests : Play
         ds.ModQuest("rope", 1);
         Choose("Nod.");
         p.HP = 0;
-        Find<JGlobal>().JMC.Locs.Find(l => l.Name == "Cave").Activate(false);
+        cave.Activate(false);
         Choose("Nod.");
         Assert.Equal(9, Options().Count);
         Assert.StartsWith("\n  Let's spar a little.", Find<JDialogClass>().TextOutBox.text);
